@@ -33,6 +33,6 @@ public sealed class SamplePlugin : BaseUnityPlugin
         Config.Bind("Network", "Token", "hunter2", new ConfigDescription("Server token.", null, "Password"));
         Config.Bind("Controls", "Open Menu", KeyCode.F1);
         Config.Bind("Controls", "Quick Save", new KeyboardShortcut(KeyCode.S, KeyCode.LeftControl));
-        Config.Bind("Visuals", "Tint", new Color(1f, 0.5f, 0f, 1f), "Colour of the overlay.");
+        Config.Bind("Visuals", "Tint", new Color(1f, 1f, 0f, 1f), "Colour of the overlay.");
     }
 }

@@ -105,8 +105,12 @@ public class JobTests
         using var game = new TestGame();
         game.Tab("Mods");
         Alpha.Config.SaveOnConfigSet = false;
-        game.Row<Option>("Toggle").Change(0f);
+        var toggle = game.Row<Option>("Toggle");
+        toggle.Change(0f);
         Assert.Equal(false, game.View.GetBuffered(Alpha.Toggle));
+        toggle.Change(1f); // back to the live value: nothing pending
+        Assert.Null(game.View.GetBuffered(Alpha.Toggle));
+        toggle.Change(0f);
         Assert.True(Alpha.Toggle.Value);
         Assert.Contains("Toggle = true", File.ReadAllText(Alpha.Config.ConfigFilePath));
 
