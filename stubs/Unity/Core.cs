@@ -172,7 +172,7 @@ public class Transform : Component, IEnumerable
     internal Transform parentField;
     internal List<Transform> children = new();
 
-    public Transform parent { get => parentField; set => SetParent(value, true); }
+    public Transform parent => parentField;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
     public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);

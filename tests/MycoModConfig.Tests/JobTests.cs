@@ -156,6 +156,9 @@ public class JobTests
         game.Choose("CANCEL");
         Assert.False(ModsConfirmPopup.IsOpen);
         Assert.True(game.Root.activeSelf);
+        Assert.False(game.Windows.CloseTop());
+        game.Choose("CANCEL");
+        Assert.Equal(2, game.Windows.Count);
 
         game.Windows.OpenWindow(game.Other);
         Assert.True(ModsConfirmPopup.IsOpen);
