@@ -103,13 +103,6 @@ public abstract class ConfigEntryBase
 
     internal string GetSerializedValue() => ConfigFile.Write(BoxedValue);
 
-    /// <summary>A value from the file; one that does not read as this type keeps the current value.</summary>
-    internal void SetSerializedValue(string text)
-    {
-        try { BoxedValue = ConfigFile.Read(text, SettingType); }
-        catch (Exception e) when (e is FormatException or ArgumentException or OverflowException or InvalidCastException) { }
-    }
-
     protected object ClampValue(object value) => Description.AcceptableValues?.Clamp(value) ?? value;
 }
 
@@ -117,10 +110,11 @@ public sealed class ConfigEntry<T> : ConfigEntryBase
 {
     private T _value;
 
-    internal ConfigEntry(ConfigFile configFile, ConfigDefinition definition, T defaultValue, ConfigDescription description)
+    /// <summary>Starts at the value stored in the file, if any reads as T, else at the default; no change is raised.</summary>
+    internal ConfigEntry(ConfigFile configFile, ConfigDefinition definition, T defaultValue, ConfigDescription description, string stored)
         : base(configFile, definition, typeof(T), defaultValue, description)
     {
-        _value = (T)ClampValue(defaultValue);
+        _value = (T)ClampValue(stored != null && ConfigFile.TryRead(stored, typeof(T), out var read) ? read : defaultValue);
     }
 
     public T Value
@@ -175,7 +169,7 @@ public class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntry
     public ConfigFile(string configPath, bool saveOnInit)
     {
         ConfigFilePath = configPath;
-        if (File.Exists(configPath)) Reload();
+        if (File.Exists(configPath)) Load();
         if (saveOnInit) Save();
     }
 
@@ -190,16 +184,16 @@ public class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntry
     {
         var definition = new ConfigDefinition(section, key);
         if (_entries.TryGetValue(definition, out var bound)) return (ConfigEntry<T>)bound;
-        var entry = new ConfigEntry<T>(this, definition, defaultValue, configDescription);
-        if (_fromFile.TryGetValue(definition, out var text)) entry.SetSerializedValue(text);
+        _fromFile.TryGetValue(definition, out var stored);
+        var entry = new ConfigEntry<T>(this, definition, defaultValue, configDescription, stored);
         _entries[definition] = entry;
         _order.Add(definition);
         if (SaveOnConfigSet) Save();
         return entry;
     }
 
-    /// <summary>Reads "[Section]" headers and "Key = value" lines; '#' starts a comment line.</summary>
-    public void Reload()
+    /// <summary>Reads "[Section]" headers and "Key = value" lines, kept for Bind; '#' starts a comment line.</summary>
+    private void Load()
     {
         var section = "";
         foreach (var raw in File.ReadAllLines(ConfigFilePath))
@@ -208,10 +202,7 @@ public class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntry
             if (line.StartsWith("[") && line.EndsWith("]")) section = line.Substring(1, line.Length - 2);
             else if (line.Length > 0 && !line.StartsWith("#") && line.IndexOf('=') is var eq and > 0)
             {
-                var definition = new ConfigDefinition(section, line.Substring(0, eq).Trim());
-                var text = line.Substring(eq + 1).Trim();
-                _fromFile[definition] = text;
-                if (_entries.TryGetValue(definition, out var entry)) entry.SetSerializedValue(text);
+                _fromFile[new ConfigDefinition(section, line.Substring(0, eq).Trim())] = line.Substring(eq + 1).Trim();
             }
         }
     }
@@ -253,13 +244,23 @@ public class ConfigFile : IEnumerable<KeyValuePair<ConfigDefinition, ConfigEntry
         _ => value.ToString()
     };
 
-    internal static object Read(string text, Type type)
+    /// <summary>False when the text does not read as the type.</summary>
+    internal static bool TryRead(string text, Type type, out object value)
     {
-        if (type == typeof(string)) return text;
-        if (type.IsEnum) return Enum.Parse(type, text, true);
-        if (type == typeof(KeyboardShortcut)) return KeyboardShortcut.Deserialize(text);
-        if (type == typeof(Color)) return ColorUtility.TryParseHtmlString(text, out var color) ? color : throw new FormatException(text);
-        return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        try
+        {
+            value = type == typeof(string) ? text
+                : type.IsEnum ? Enum.Parse(type, text, true)
+                : type == typeof(KeyboardShortcut) ? KeyboardShortcut.Deserialize(text)
+                : type == typeof(Color) ? ColorUtility.TryParseHtmlString(text, out var color) ? color : throw new FormatException(text)
+                : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            return true;
+        }
+        catch (Exception e) when (e is FormatException or ArgumentException or OverflowException or InvalidCastException)
+        {
+            value = null;
+            return false;
+        }
     }
 
     public IEnumerator<KeyValuePair<ConfigDefinition, ConfigEntryBase>> GetEnumerator() =>
