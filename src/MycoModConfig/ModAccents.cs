@@ -61,6 +61,12 @@ internal static class ModAccents
             background = doubleButton?.MainGraphic;
         }
 
+        if (background != null && panel != background)
+        {
+            background.color = value;
+            return;
+        }
+
         // The root Rect is the button's MainGraphic, so it is left untouched rather than filled.
         if (background != null && panel == background)
             return;

@@ -742,7 +742,7 @@ public static class ModSettings
     /// <summary>
     /// Any AcceptableValueRange&lt;T&gt; is read through reflection. Otherwise a symmetric range is
     /// guessed from the larger magnitude of the current and default values: 0 gives ±100, 0.0005
-    /// gives ±10, 0.005 gives ±50, 20 gives ±60, 500 gives ±1000.
+    /// gives ±10, 0.005 gives ±50, 20 gives ±60, 500 gives ±1000, cut to the type's bounds.
     /// </summary>
     static (double min, double max) GetNumericRange(ConfigEntryBase entry, double current)
     {
@@ -771,7 +771,10 @@ public static class ModSettings
                     : magnitude <= 100
                         ? magnitude * 3
                         : magnitude * 2;
-        return (-halfRange, halfRange);
+        // The guess stays within the type's own bounds, so an unsigned or small type's slider
+        // can't reach a value that Convert.ChangeType would overflow on.
+        return (Math.Max(-halfRange, Convert.ToDouble(entry.SettingType.GetField("MinValue")!.GetValue(null))),
+            Math.Min(halfRange, Convert.ToDouble(entry.SettingType.GetField("MaxValue")!.GetValue(null))));
     }
 
     /// <summary>Float slider range, including its degenerate-range fallback.</summary>

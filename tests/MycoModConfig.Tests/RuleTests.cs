@@ -21,6 +21,8 @@ public class RuleTests
         Assert.Equal((-10f, 10f), Range("Tiny"));
         Assert.Equal((-50f, 50f), Range("Small"));
         Assert.Equal((-1000f, 1000f), Range("Big"));
+        // A guess stays within the type: a byte can't go below 0 or past 255.
+        Assert.Equal((0f, 255f), Range("Byte"));
         Assert.Equal((1f, 9f), Range("Given"));
         // A range with no span gets one.
         Assert.Equal((5f, 6f), Range("Flat"));
@@ -52,11 +54,20 @@ public class RuleTests
         ModAccents.Apply(button.gameObject, ModAccents.Danger);
         Assert.Equal(Color.white, main.color);
 
+        // A MODS row's nested MainGraphic is its outline: it takes the accent, the root Rect doesn't.
+        var row = new GameObject("Row", typeof(RectTransform)).AddComponent<DefaultButton>();
+        var fill = row.gameObject.AddComponent<Rect>();
+        row.MainGraphic = new GameObject("Outline", typeof(RectTransform)).AddComponent<Rect>();
+        row.MainGraphic.transform.SetParent(row.transform, false);
+        ModAccents.Apply(row.gameObject, ModAccents.Warning);
+        Assert.Equal(ModAccents.Warning, row.MainGraphic.color);
+        Assert.Equal(Color.white, fill.color);
+
         var panel = new GameObject("Panel", typeof(RectTransform)).AddComponent<Rect>();
         ModAccents.Apply(panel.gameObject, ModAccents.Danger);
         Assert.Equal(ModAccents.Danger, panel.color);
 
         ModAccents.Apply(null, ModAccents.Danger);
-        foreach (var go in new[] { outlined, button.gameObject, panel.gameObject }) UnityEngine.Object.Destroy(go);
+        foreach (var go in new[] { outlined, button.gameObject, row.gameObject, panel.gameObject }) UnityEngine.Object.Destroy(go);
     }
 }

@@ -60,6 +60,7 @@ public sealed class AlphaPlugin : BaseUnityPlugin
         Config.Bind("Numbers", "Tiny", 0.0005);
         Config.Bind("Numbers", "Small", 0.005);
         Config.Bind("Numbers", "Big", 500L);
+        Config.Bind("Numbers", "Byte", (byte)200);
         Config.Bind("Numbers", "Given", 3L, new ConfigDescription("", new AcceptableValueRange<long>(1L, 9L)));
         Config.Bind("Numbers", "Flat", 5f, new ConfigDescription("", new AcceptableValueRange<float>(5f, 5f)));
         Config.Bind("Numbers", "Fine", 0.123456f, new ConfigDescription("", new AcceptableValueRange<float>(0f, 1f)));
