@@ -516,8 +516,7 @@ public static class ModSettings
                     break;
 
                 // Float.
-                case ConfigEntry<float> floatEntry2:
-                    var sliderFloatEntry = floatEntry2;
+                case ConfigEntry<float> sliderFloatEntry:
                     (float min, float max) = GetFloatRange(sliderFloatEntry);
                     // Digits come from the live entry value, while the slider starts from the
                     // buffered value.
@@ -544,9 +543,8 @@ public static class ModSettings
                     break;
 
                 // Int
-                case ConfigEntry<int> intEntry2:
-                    var sliderIntEntry = intEntry2;
-                    (int minInt, int maxInt) = GetIntRange(intEntry2);
+                case ConfigEntry<int> sliderIntEntry:
+                    (int minInt, int maxInt) = GetIntRange(sliderIntEntry);
                     var intSlider = ModUI.AddIntSlider(items, setting, label,
                         Buffered(sliderIntEntry, view),
                         minInt, maxInt,
@@ -569,20 +567,19 @@ public static class ModSettings
 
                 // String, masked when tagged "Password".
                 case ConfigEntry<string> stringEntry:
-                    var hiddenStringEntry = stringEntry;
-                    if (HasTag(hiddenStringEntry, "Password"))
+                    if (HasTag(stringEntry, "Password"))
                     {
                         var passwordInput = ModUI.AddInput(items, setting, label,
-                            Buffered(hiddenStringEntry, view),
+                            Buffered(stringEntry, view),
                             new InputFieldOptions { Type = ModInputType.Password },
-                            value => onChanged(hiddenStringEntry, value));
+                            value => onChanged(stringEntry, value));
                         FinishRow(passwordInput, entry, view);
                     }
                     else
                     {
                         var textInput = ModUI.AddTextInput(items, setting, label,
-                            Buffered(hiddenStringEntry, view),
-                            value => onChanged(hiddenStringEntry, value));
+                            Buffered(stringEntry, view),
+                            value => onChanged(stringEntry, value));
                         FinishRow(textInput, entry, view);
                     }
                     break;
