@@ -25,7 +25,7 @@ namespace MycoModConfig;
 /// </summary>
 public static class ModSettings
 {
-    private const string ReadOnlyNote = "<color=#FFB347>Read-only: edit this value in the mod's config file.</color>";
+    private const string ReadOnlyNote = "<color=#" + ModAccents.WarningHex + ">Read-only: edit this value in the mod's config file.</color>";
     private static Sprite? _revertIcon;
     private static Sprite? _resetIcon;
 
