@@ -56,13 +56,13 @@ public sealed class ModsConfirmPopup : MonoBehaviour
     {
         // SettingsScreen is inside BaseScreen's rounded padded rect, not the final
         // screen. A full-stretch child therefore leaves the BaseScreen corners exposed.
-        RectTransform parentRect = (RectTransform)transform;
-        parentRect.anchorMin = Vector2.zero;
-        parentRect.anchorMax = Vector2.one;
-        parentRect.pivot = new Vector2(0.5f, 0.5f);
-        parentRect.anchoredPosition = Vector2.zero;
-        parentRect.offsetMin = Vector2.zero;
-        parentRect.offsetMax = Vector2.zero;
+        RectTransform popupRect = (RectTransform)transform;
+        popupRect.anchorMin = Vector2.zero;
+        popupRect.anchorMax = Vector2.one;
+        popupRect.pivot = new Vector2(0.5f, 0.5f);
+        popupRect.anchoredPosition = Vector2.zero;
+        popupRect.offsetMin = Vector2.zero;
+        popupRect.offsetMax = Vector2.zero;
         transform.SetAsLastSibling();
 
         Image? image = GetComponent<Image>();
